@@ -83,9 +83,7 @@ namespace HDT.Plugins.DataReaper
                         client.Headers[HttpRequestHeader.Accept] = "application/json";
                         client.Headers[HttpRequestHeader.ContentType] = "application/json";
                         var uri = new Uri(url);
-                        // UploadData blocks, and the method awaits nothing, so the whole upload
-                        // runs synchronously on the calling thread.
-                        client.UploadData(uri, Encoding.UTF8.GetBytes(payload));
+                        response = Encoding.UTF8.GetString(await client.UploadDataTaskAsync(uri, Encoding.UTF8.GetBytes(payload)));
                     }
                     return response;
                 }

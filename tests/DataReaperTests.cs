@@ -73,6 +73,16 @@ public class DataReaperTests
         Assert.Equal(uploaded, DataReaperConfig.Load().lastUpload);
     }
 
+    [Fact]
+    public async Task SendCardStatsAwaitsTheUploadAndReturnsTheAnswer()
+    {
+        var server = new Server();
+        var upload = new GameStats().SendCardStats();
+        Assert.False(upload.IsCompleted);
+        server.Answer.Set();
+        Assert.Equal("saved", await upload);
+    }
+
     static GameStats ReadStats()
     {
         using (var reader = File.OpenText(Path.Combine(Folder, "DataReaperStats.xml")))
