@@ -21,11 +21,11 @@ namespace HDT.Plugins.DataReaper
         public string userKey { get; set; }
 
         public DataReaperConfig() { }
-        public DataReaperConfig(string v, DateTime c, DateTime u, string user = "")
+        public DataReaperConfig(string version, DateTime check, DateTime upload, string user = "")
         {
-            currentVersion = v;
-            lastCheck = c;
-            lastUpload = u;
+            currentVersion = version;
+            lastCheck = check;
+            lastUpload = upload;
             userKey = user;
         }
 
