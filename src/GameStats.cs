@@ -66,7 +66,7 @@ namespace HDT.Plugins.DataReaper
         {
             try
             {
-                DataReaperLog.Info($"Uploading Game to datareaper.rentenex.com ...", "sendRequest");
+                DataReaperLog.Info("Uploading Game to datareaper.rentenex.com ...", "sendRequest");
                 const string url = "http://datareaper.rentenex.com/game";
                 string postData = GetCardStats();
 
@@ -74,9 +74,9 @@ namespace HDT.Plugins.DataReaper
                 {
                     var serializer = new XmlSerializer(typeof(GameStats));
                     var stringReader = new StringReader(postData);
-                    var deserialzeData = (GameStats)serializer.Deserialize(stringReader);
+                    var deserializedData = (GameStats)serializer.Deserialize(stringReader);
                     var javaScriptSerializer = new JavaScriptSerializer();
-                    var payload = javaScriptSerializer.Serialize(deserialzeData);
+                    var payload = javaScriptSerializer.Serialize(deserializedData);
                     var response = string.Empty;
                     using (var client = new WebClient())
                     {
